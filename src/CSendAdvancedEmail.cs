@@ -9,7 +9,7 @@ using System.IO;
 
 namespace SendAdvancedEmail
 {
-    class CSendAdvancedEmail
+    public class CSendAdvancedEmail
     {
         /// <summary>
         /// Advanced Email Sent 
