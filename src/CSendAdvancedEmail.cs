@@ -23,7 +23,7 @@ namespace SendAdvancedEmail
             [MarshalAs(UnmanagedType.LPWStr)] String SMTPServer, int SMTPPort, bool SMTPEnableSSL, 
             int SMTPTimeout, [MarshalAs(UnmanagedType.LPWStr)] String SMTPUsername, [MarshalAs(UnmanagedType.LPWStr)] String SMTPPassword)
         {
-            SmtpClient SmtpServer = new SmtpClient();
+            using SmtpClient SmtpServer = new SmtpClient();
             SmtpServer.Port = SMTPPort;
             SmtpServer.Host = SMTPServer;
             SmtpServer.EnableSsl = SMTPEnableSSL;
@@ -37,11 +37,11 @@ namespace SendAdvancedEmail
 
             // The To string may list several comma-separated addresses. From is replaced next only
             // to add the display name.
-            MailMessage message = new MailMessage(MailFrom, MailTo);
+            using MailMessage message = new MailMessage(MailFrom, MailTo);
             message.From = new MailAddress(MailFrom, MailFromName);
             message.Subject = MailSubject;
 
-            StreamReader reader = new StreamReader(MailBodyTemplate);
+            using StreamReader reader = new StreamReader(MailBodyTemplate);
             string ReadBodyFromHtml = reader.ReadToEnd();
             string Body = "";
 

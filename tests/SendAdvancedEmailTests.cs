@@ -47,6 +47,9 @@ namespace SendAdvancedEmail
         public void SendsTheWholeMail()
         {
             MimeMessage mail = Send("cc1@example.com;cc2@example.com", "High", file);
+            // Throws while the template or the attachment is still open.
+            File.Open(template, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+            File.Open(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
 
             Assert.Equal("Subject line", mail.Subject);
             Assert.Equal("Sender Name", mail.From.Mailboxes.Single().Name);
