@@ -46,12 +46,12 @@ namespace SendAdvancedEmail
             string Body = "";
 
             /*Read Html Body Templage*/
-            Body = Convert.ToString(ReadBodyFromHtml);
+            Body = ReadBodyFromHtml;
             /*Replace Content in templage*/
             Body = Body.Replace("<%MailBodyContent%>", MailBodyContent);
             /*Add Body to Mail*/
 
-            message.Body = Body.ToString();
+            message.Body = Body;
             message.IsBodyHtml = true;
 
             string[] SplitMailCC;
